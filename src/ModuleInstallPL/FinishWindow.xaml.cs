@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.ComponentModel;
-using VistaBridge.VisualStyle;
 
 namespace ModuleInstallPL
 {
@@ -58,7 +57,7 @@ namespace ModuleInstallPL
             XmlDataProvider dataSrc = (XmlDataProvider)this.FindResource("StartupContent");
             string applicationName = "";
             // EnableInboxCD picks which XML file feeds both the bound content and the title.
-            if (ModInstallBLICLR.App.EnableInboxCD == true)
+            if (App.EnableInboxCD == true)
             {
                 dataSrc.Source = new Uri(@acc.langPath + @"\" + @"inboxcd_content.xml", UriKind.Absolute);
                 applicationName = acc.ReadResourceValue("inboxcd_content.xml", "ApplicationName");
@@ -132,7 +131,7 @@ namespace ModuleInstallPL
         private void button1_Click(object sender, RoutedEventArgs e)
         {
             // Result code 1 marks completion, unlike the 2 set by the restart dialog.
-            ModInstallBLICLR.App.ErrorCode = 1;
+            App.ErrorCode = 1;
             this.Close();
         }
 

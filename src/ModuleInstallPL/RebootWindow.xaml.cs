@@ -8,7 +8,6 @@ using ModInstallBLICLR;
 using System.ComponentModel;
 using System.Windows.Media;
 using System.Drawing;
-using VistaBridge.VisualStyle;
 
 
 namespace ModuleInstallPL

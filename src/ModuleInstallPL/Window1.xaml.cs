@@ -435,6 +435,7 @@ namespace ModuleInstallPL
                 ErrorDisplayPage.ResouceXMLFile = this.ResouceXMLFile;
                 ErrorDisplayPage.args = wargs;
                 ErrorDisplayPage.ShowDialog();
+                ErrorDisplayPage = null;
             }
             else
             {
