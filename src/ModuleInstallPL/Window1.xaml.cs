@@ -714,12 +714,13 @@ namespace ModuleInstallPL
                 if (true == isDisposing)
                     return;
             }
-            if (false == isDisposing)
+            if (true == isDisposing)
             {
                 isDisposing = true;
                 ModInstall.PropertyChanged -= new PropertyChangedEventHandler(ModInstall_PropertyChanged);
                 ModInstall.MediaRequiredEvent -= new CModuleInstall.MediaRequiredEventHandler(OnMediaRequired);
                 ModInstall.WarningEvent -= new CModuleInstall.WarningEventHandler(OnWarning);
+                ModInstall.ErrorEvent -= new CModuleInstall.ErrorEventHandler(OnError);
                 ModInstall.ProgressChangedEvent -= new CModuleInstall.ProgressChangedEventHandler(OnProgressChanged);
                 ModInstall.StatusChangedEvent -= new CModuleInstall.StatusChangedEventHandler(OnStatusChanged);
             }
@@ -933,6 +934,7 @@ namespace ModuleInstallPL
                 _customerLabel += _regVal + '\n';
                 _regVal = "";
             }
+            registry_key.Close();
             // When the key or the values are missing, false is returned and CustomerLabel is left
             // as the caller passed it.
             if (_customerLabel == string.Empty)
