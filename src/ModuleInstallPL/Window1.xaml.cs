@@ -179,28 +179,25 @@ namespace ModuleInstallPL
         {
             TaskDialog dialog = new TaskDialog();
 
-            string _caption = caption;
-            string _instruction = instruction;
-            string _content = content;
             // Two newlines keep the error line apart from the message text. The IDS_ERROR_NUM
             // resource must contain a {0} placeholder for ErrorCode.
             string _errors = "\n\n";
             if (ErrorCode != 0) //we recorded error
             {
                 _errors += acc.ReadResourceValue(ResouceXMLFile, "IDS_ERROR_NUM");
-                _content += string.Format(_errors, ErrorCode);
+                content += string.Format(_errors, ErrorCode);
             }
             // The second code is appended even when the first is zero. For example, codes 505 and
             // 7 give the formatted error line followed by ":7", while codes 0 and 7 give only
             // ":7".
             if (ErrorCode2 != 0)
             {
-                _content += string.Format(":{0}", ErrorCode2);
+                content += string.Format(":{0}", ErrorCode2);
             }
 
-            dialog.Caption = _caption;
-            dialog.Instruction = _instruction;
-            dialog.Content = _content;
+            dialog.Caption = caption;
+            dialog.Instruction = instruction;
+            dialog.Content = content;
             dialog.HyperlinksEnabled = false;
             dialog.Cancelable = true;
             dialog.MainIcon = TaskDialogStandardIcon.Error;
@@ -217,11 +214,10 @@ namespace ModuleInstallPL
             content += "\n\n";
             content += acc.ReadResourceValue(InboxResouceXMLFile, "IDS_OFFICE_DLG_MSG2_INBOXCD_1");
             TaskDialog dialog = new TaskDialog();
-            string _module = ModuleName;
             dialog.Caption = caption;
             dialog.Instruction = instruction;
             // The module name goes on its own line below the instruction.
-            dialog.Instruction += "\n" + _module + "\n";
+            dialog.Instruction += "\n" + ModuleName + "\n";
             dialog.Content = content;
             dialog.MainIcon = TaskDialogStandardIcon.Information;
             DialogControlCollection<TaskDialogControl> buttons = dialog.Controls;
@@ -241,7 +237,7 @@ namespace ModuleInstallPL
                 {
                     caption = acc.ReadResourceValue(ResouceXMLFile, "ApplicationName");
                     string msg1 = acc.ReadResourceValue(InboxResouceXMLFile, "IDS_SKIP_DLG_MSG1_INBOXCD");
-                    instruction = string.Format("{0}\n{1}", msg1, _module);
+                    instruction = string.Format("{0}\n{1}", msg1, ModuleName);
                     content = acc.ReadResourceValue(InboxResouceXMLFile, "IDS_SKIP_DLG_MSG2_INBOXCD");
                     content += acc.ReadResourceValue(InboxResouceXMLFile, "IDS_SKIP_DLG_MSG2_INBOXCD_1");
                     askagain = WarningErrorTaskDialog(caption, instruction, content);
@@ -266,11 +262,9 @@ namespace ModuleInstallPL
         }
         private int ShowInstallAfterOOBEModuleWarningDialog(string ModuleName)
         {
-            string _module = ModuleName;
             String caption = acc.ReadResourceValue(ResouceXMLFile, "ApplicationName");
-            caption = acc.ReadResourceValue(ResouceXMLFile, "ApplicationName");
             string msg1 = acc.ReadResourceValue(InboxResouceXMLFile, "IDS_NOTINSTALLED_DLG_MSG1_INBOXCD");
-            string instruction = string.Format("{0}\n{1}", msg1, _module);
+            string instruction = string.Format("{0}\n{1}", msg1, ModuleName);
             string content = acc.ReadResourceValue(InboxResouceXMLFile, "IDS_NOTINSTALLED_DLG_MSG2_INBOXCD");
             // The user can only acknowledge this dialog; the method always returns YESInstall1
             // whatever they do.
@@ -791,7 +785,7 @@ namespace ModuleInstallPL
 
             // This shows a 0 percent label before the first progress event arrives.
             String percenttext = acc.ReadResourceValue(ResouceXMLFile, "IDS_PROGRESS_PERCENT");
-            string digitstring = String.Format(percenttext, (Int32)0);
+            string digitstring = String.Format(percenttext, 0);
             Percent = digitstring;
 
             if (App.EnableInboxCD)
