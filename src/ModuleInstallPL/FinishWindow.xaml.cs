@@ -131,7 +131,7 @@ namespace ModuleInstallPL
         private void button1_Click(object sender, RoutedEventArgs e)
         {
             // Result code 1 marks completion, unlike the 2 set by the restart dialog.
-            App.ErrorCode = 1;
+            App.ErrorCode = (Int32)ErrorCode.RECOVERABLE_DATA_RESTORE;
             this.Close();
         }
 

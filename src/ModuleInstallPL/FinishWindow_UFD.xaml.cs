@@ -27,7 +27,7 @@ namespace ModuleInstallPL
         {
             // App.OnExit returns ErrorCode as the process exit code, so closing through this
             // button exits with 1.
-            App.ErrorCode = 1;
+            App.ErrorCode = (Int32)ErrorCode.RECOVERABLE_DATA_RESTORE;
             this.Close();
 
         }

@@ -74,7 +74,7 @@ namespace ModuleInstallPL
         {
             // Pressing the button gives the same result code, 2, as letting the countdown run out.
             // The timer is stopped first so that no tick reaches a closed window.
-            App.ErrorCode = 2;
+            App.ErrorCode = (Int32)ErrorCode.REBOOT;
             timer.Stop();
             this.Close();
         }
@@ -185,7 +185,7 @@ namespace ModuleInstallPL
             // The countdown is decremented before this check, so it closes on the tenth tick.
             if (countdown <= 0)
             {
-                App.ErrorCode = 2;
+                App.ErrorCode = (Int32)ErrorCode.REBOOT;
                 timer.Stop();
                 this.Close();
             }
