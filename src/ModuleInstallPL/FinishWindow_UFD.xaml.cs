@@ -93,8 +93,8 @@ namespace ModuleInstallPL
             this.Title = strTitle;
 
             double screenWidth, screenHeight;
-            Rect rcWin = System.Windows.SystemParameters.WorkArea;
-            screenWidth = rcWin.Width;
+            Rect workingArea = System.Windows.SystemParameters.WorkArea;
+            screenWidth = workingArea.Width;
             screenHeight = System.Windows.SystemParameters.WorkArea.Height;
             // Fits the window to the work area. For example, a 400-high window on a 360-high work
             // area becomes 360 high, with the scroll viewer 335 high.
@@ -124,17 +124,17 @@ namespace ModuleInstallPL
             VisualStyle vs = new VisualStyle();
             vs.Initialize();
             IntPtr hWnd = new System.Windows.Interop.WindowInteropHelper(this).Handle;
-            uint ui = 0;
+            uint color = 0;
 
-            vs.GetMainInstructionColor(hWnd, ref ui);
+            vs.GetMainInstructionColor(hWnd, ref color);
             // Bytes 0, 1 and 2 of the value become red, green and blue. For example, 0x00332211
             // gives R=0x11, G=0x22, B=0x33, and alpha is forced to 255.
-            byte[] arrbytMatrix = System.BitConverter.GetBytes(ui);
-            MainInstruction.Color = System.Windows.Media.Color.FromArgb(255, arrbytMatrix[0], arrbytMatrix[1], arrbytMatrix[2]);
+            byte[] bytes = System.BitConverter.GetBytes(color);
+            MainInstruction.Color = System.Windows.Media.Color.FromArgb(255, bytes[0], bytes[1], bytes[2]);
 
-            vs.GetFooterFillColor(hWnd, ref ui);
-            arrbytMatrix = System.BitConverter.GetBytes(ui);
-            FooterColor.Color = System.Windows.Media.Color.FromArgb(255, arrbytMatrix[0], arrbytMatrix[1], arrbytMatrix[2]);
+            vs.GetFooterFillColor(hWnd, ref color);
+            bytes = System.BitConverter.GetBytes(color);
+            FooterColor.Color = System.Windows.Media.Color.FromArgb(255, bytes[0], bytes[1], bytes[2]);
         }
 
         private void ucComboRestore_Loaded(object sender, RoutedEventArgs e)
